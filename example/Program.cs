@@ -137,7 +137,7 @@ public static class Game
             double heading = ( Math.Atan2( forward.x, forward.z ) * 180 / Math.PI + 360 ) % 360;
             shipText = $"x {ship.transform.position.x:0.0} z {ship.transform.position.z:0.0} heading {heading:0}";
         }
-        string shown = string.Join( Environment.NewLine,
+        string shown = string.Join( "\n",
             $"{_manager.scoreGUI.text} | {_manager.topScoreGUI.text} | {_manager.livesGUI.text} | {_manager.statusGUI.text}",
             "screen: " + string.Join( " ", Engine.Drawn ),
             "music: " + ( music.isPlaying ? $"{music.clip.name} at {Math.Round( music.volume * 100 )}%" : "none" ),
