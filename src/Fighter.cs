@@ -64,16 +64,6 @@ public class Fighter : MonoBehaviour
         }
     }
 
-    void OnDestroy()
-    {
-        // Skipped in the editor, where leaving play mode destroys the ship and would otherwise
-        // spawn an explosion.
-        if ( !Application.isEditor )
-        {
-            Instantiate( explosionPrefab, transform.position, Quaternion.identity );
-        }
-    }
-
     void Shoot()
     {
         if ( Time.timeScale != 0 )

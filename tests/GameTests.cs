@@ -7,6 +7,13 @@ using Xunit;
 // The engine stand-in is one static world: tests run one at a time, each on a fresh scene.
 [assembly: CollectionBehavior( DisableTestParallelization = true )]
 
+// Counts the explosions made from it, one for each life lost.
+class CountedExplosion : Detonator
+{
+    public static int made;
+    void Awake() => made++;
+}
+
 public class GameTests
 {
     readonly string _prefs = Path.GetTempFileName();
@@ -231,7 +238,9 @@ public class GameTests
     [Fact]
     public void LosingTheLastLifeEndsTheGameAndAsksForAName()
     {
+        Mgr.fighterPrefab.explosionPrefab = new GameObject( "Explosion", false ).AddComponent<CountedExplosion>();
         PlayToGameOver();
+        Assert.Equal( 3, CountedExplosion.made );
         Assert.Contains( "Score: 3 | Top: 3 | Lives: 0 | Game Over", _shown );
         Assert.Contains( "screen: Your name: <> [Submit]", _shown );
         Assert.Contains( "music: game over music", _shown );

@@ -55,7 +55,6 @@ public static class PlayerPrefs
 public static class Application
 {
     public static bool isWebPlayer => false;
-    public static bool isEditor => false;
 
     // Records the address for the host to show; nothing is opened.
     public static void OpenURL( string url ) => Engine.Opened.Add( url );
