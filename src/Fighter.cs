@@ -109,7 +109,7 @@ public class Fighter : MonoBehaviour
     {
         // Zeroing velocity keeps the respawned ship from drifting with its old momentum.
         rigidbody.velocity = Vector3.zero;
-        transform.position = new Vector3( 0, 0, 0 );
+        transform.position = Vector3.zero;
         transform.rotation = Quaternion.identity;
     }
 }
