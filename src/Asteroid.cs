@@ -139,7 +139,7 @@ public class Asteroid : MonoBehaviour
             {
                 for ( int i = 0; i < 3; i++ )
                 {
-                    Asteroid newAst = (Instantiate( asteroidPrefab, transform.position, transform.rotation ) as Asteroid);
+                    Asteroid newAst = Instantiate( asteroidPrefab, transform.position, transform.rotation ) as Asteroid;
 
                     if ( _size == sizes.Large )
                     {
@@ -160,7 +160,7 @@ public class Asteroid : MonoBehaviour
 
     void SpawnExplosionSound()
     {
-        SFX sfx = (Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX);
+        SFX sfx = Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX;
         sfx.PlaySound( explosionClips[Random.Range( 0, explosionClips.Count )] );
     }
 }

@@ -57,7 +57,7 @@ public class Bullet : MonoBehaviour
 
     void SpawnBulletSound()
     {
-        SFX sfx = (Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX);
+        SFX sfx = Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX;
         sfx.PlaySound( shotClips[Random.Range( 0, shotClips.Count )] );
     }
 }

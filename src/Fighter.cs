@@ -101,7 +101,7 @@ public class Fighter : MonoBehaviour
 
     void SpawnExplosionSound()
     {
-        SFX sfx = (Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX);
+        SFX sfx = Instantiate( _mgr.sfxPrefab, transform.position, Quaternion.identity ) as SFX;
         sfx.PlaySound( explosionClips[Random.Range( 0, explosionClips.Count )] );
     }
 
