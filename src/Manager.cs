@@ -350,8 +350,7 @@ public class Manager: MonoBehaviour
 	
 	void SpawnAsteroids()
 	{
-		int number = 2*_level;
-		SpawnAsteroids(number);
+		SpawnAsteroids(2*_level);
 	}
 	
 	void SpawnAsteroids(int number)
